@@ -437,7 +437,7 @@ namespace STW_SequenceProg
 			}
 			if (!double.TryParse(this.Edit_ARC_txt.Text, out num4))
 			{
-				this.Edit_Low_txt.ForeColor = Color.Red;
+				this.Edit_ARC_txt.ForeColor = Color.Red;
 			}
 			if (this.Edit_High_txt.Text == "NULL")
 			{
