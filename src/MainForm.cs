@@ -31,6 +31,19 @@ namespace STW_SequenceProg
 
         private int      s_ManuSelAddr = (-1) ;
         private int      s_AutoSelAddr = -1 ;
+        private bool     s_ChangeDisable_flag ;
+        private bool     s_ComError ;
+        // 初期表示サイズと、各部品の高さとの差
+        private int      s_MainFormDef_Width, s_MainFormDef_Height, s_MainControl_Height, s_ManuSelectTbl_Height ;
+        private int      s_ManuSeqTbl_Height, s_AutoSeqTbl_Height, s_SelectControl_Height ;
+        // STW Link 範囲 (0起算)
+        private int      s_ManuLinkAddr_L, s_ManuLinkAddr_H, s_AutoLinkAddr_L, s_AutoLinkAddr_H ;
+        private int      s_StwModelType, s_StwModelUnit ;
+        private int      s_StepMax = 16 ;       // オートシーケンス1行のステップ数
+        private int      s_AutoSeqMax = 100 ;   // オートシーケンス行数
+        private ComboBox[]  s_Set_ScanUnit_cmb ;
+        private ComboBox[,] s_Edit_Scan_cmb ;
+        private Button[]    s_Edit_Allx_bt ;
 
     public MainForm()
     {
