@@ -46,7 +46,7 @@ namespace STW_SequenceProg.Tests
             Control c = this[name];
             Assert.True(Shown(c) && c.Enabled, name + " can not be pressed");
             if (c is Button) ((Button)c).PerformClick();
-            else ((CheckBox)c).Checked = !((CheckBox)c).Checked;
+            else Raise(name, "OnClick", EventArgs.Empty);
             Application.DoEvents();
         }
 
