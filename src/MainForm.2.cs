@@ -169,9 +169,9 @@ namespace STW_SequenceProg
 				// Closed before the folder and file boxes are updated, so those boxes only change
 				// after every line has been written.
 				streamWriter.Close();
-				// Splits the chosen path at its last backslash, e.g. "C:\\seq\\a.csv" gives folder
-				// "C:\\seq" and name "a.csv".
-				int num = text.LastIndexOf("\\");
+				// Splits the chosen path at its last directory separator, e.g. "/seq/a.csv" gives
+				// folder "/seq" and name "a.csv".
+				int num = text.LastIndexOf(Path.DirectorySeparatorChar);
 				this.FolderName_txt.Text = text.Substring(0, num);
 				this.FileName_txt.Text = text.Substring(num + 1);
 			}

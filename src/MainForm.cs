@@ -701,9 +701,9 @@ namespace STW_SequenceProg
     private void Set_LoadFile_bt_Click( object sender, EventArgs e ) {
       string aPath = this.CsvFileName_OpenDialog( FolderName_txt.Text, FileName_txt.Text ) ;
       if( aPath == "" ) return ;
-      // The chosen path is split at its last backslash into folder and file name so both boxes
-      // show the file actually opened.
-      int idx = aPath.LastIndexOf( @"\" ) ;
+      // The chosen path is split at its last directory separator into folder and file name so
+      // both boxes show the file actually opened.
+      int idx = aPath.LastIndexOf( Path.DirectorySeparatorChar ) ;
       FolderName_txt.Text = aPath.Substring( 0, idx ) ;
       FileName_txt.Text   = aPath.Substring( idx+1 ) ;
       //

@@ -87,6 +87,47 @@ namespace STW_SequenceProg.Tests
             Application.DoEvents();
         }
 
+        // Answers the next dialogs, one action each, from a timer on the UI thread
+        public static void Answer(params Action<Form>[] answers)
+        {
+            int next = 0;
+            var done = new System.Collections.Generic.List<Form>();
+            Timer t = new Timer { Interval = 100 };
+            t.Tick += (s, e) =>
+            {
+                foreach (Form f in new System.Collections.ArrayList(Application.OpenForms))
+                {
+                    if (f is MainForm || done.Contains(f) || next == answers.Length) continue;
+                    done.Add(f);
+                    if (++next == answers.Length) t.Stop();
+                    answers[next - 1](f);
+                    return;
+                }
+            };
+            t.Start();
+        }
+
+        // A file dialog's answer: the file name typed in and accepted
+        public static Action<Form> FileName(string path)
+        {
+            return f =>
+            {
+                foreach (Control c in f.Controls)
+                    if (c.GetType() == typeof(ComboBox) && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown) c.Text = path;
+                ((Button)f.AcceptButton).PerformClick();
+            };
+        }
+
+        // A message box's answer: its text is kept in `shown`, then OK
+        public static Action<Form> Message(System.Collections.Generic.List<string> shown)
+        {
+            return f =>
+            {
+                shown.Add((string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f));
+                f.Close();
+            };
+        }
+
         public void Dispose()
         {
             Form.Dispose();
