@@ -101,7 +101,7 @@ namespace STW_SequenceProg.Tests
 
     static class ItemsExtension
     {
-        public static object[] Cast(this ComboBox.ObjectCollection items)
+        public static object[] Cast(this System.Collections.IList items)
         {
             object[] a = new object[items.Count];
             items.CopyTo(a, 0);
