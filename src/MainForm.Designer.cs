@@ -669,8 +669,7 @@ namespace STW_SequenceProg
             this.Auto_DisplayClear_bt.Text = "Clear display";
             this.SelectControl_WidthView_chk.Bounds = new Rectangle(380, 546, 110, 22);
             this.SelectControl_WidthView_chk.Text = "Wide view";
-            this.ViewHight_Scale_lbl.Bounds = new Rectangle(500, 476, 4, 200);
-            this.ViewHight_Scale_lbl.Visible = false;
+            this.ViewHight_Scale_lbl.Bounds = new Rectangle(766, 476, 4, 200);
             this.AutoSeqOne_lst.Bounds = new Rectangle(4, 576, 200, 100);
             this.AutoSeqOne_lst.Visible = false;
             this.ManuSelectTbl_dgv.Bounds = new Rectangle(772, 4, 444, 690);

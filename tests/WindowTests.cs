@@ -28,6 +28,11 @@ namespace STW_SequenceProg.Tests
                 w.Click("DefaultDispSize_bt");
                 Assert.Equal(tab, w["MainControl_tab"].Height);
                 Assert.Equal(edit, w["ManuSeqEditTbl_dgv"].Height);
+                int auto = w["AutoSeqTbl_dgv"].Height;
+                w.Click("SelectControl_WidthView_chk");
+                Assert.Equal(auto + w["ViewHight_Scale_lbl"].Height, w["AutoSeqTbl_dgv"].Height);
+                w.Click("SelectControl_WidthView_chk");
+                Assert.Equal(auto, w["AutoSeqTbl_dgv"].Height);
 
                 string[] debug = { "ManuSeqMainTbl_dgv", "AutoSeqOne_lst", "Auto_Name_lbl", "DebugLink_grp", "DebugFunc_grp", "Manu_STW_R_lbl" };
                 foreach (string name in debug) Assert.False(w.Shown(w[name]), name);
