@@ -61,11 +61,7 @@ namespace TesterStandIn
             int no;
             int.TryParse(numbers[0], out no);
             string answer = query ? Query(key, no) : (Set(key, no, arg) ? null : "");
-            if (answer == "" && !query || answer == null && query)
-            {
-                s_Errors.Enqueue("-113,\"Undefined header\"");
-                return null;
-            }
+            if (query ? answer == null : answer != null) s_Errors.Enqueue("-113,\"Undefined header\"");
             return query ? answer : null;
         }
 
