@@ -6,7 +6,7 @@ namespace STW_SequenceProg.Tests
 {
     public class AutoTests
     {
-        static void Pick(Window w, int step)
+        internal static void Pick(Window w, int step)
         {
             DataGridView g = w.Grid("ManuSelectTbl_dgv");
             w.Shown(g);

@@ -26,7 +26,7 @@ namespace STW_SequenceProg.Tests
             w.Click("Edit_Write_bt");
             EditTests.WriteStep(w, 2, "IR", "Ins", "250");
             w.Select("AutoSeqTbl_dgv", 2, 1);
-            w.Grid("ManuSelectTbl_dgv").CurrentCell = w.Grid("ManuSelectTbl_dgv")[0, 2];
+            AutoTests.Pick(w, 3);
             w.Click("Auto_Insert_bt");
             w.Type("Auto_Name_txt", "Auto2");
             w.Click("Auto_Write_bt");

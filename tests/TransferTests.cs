@@ -79,7 +79,7 @@ namespace STW_SequenceProg.Tests
                     w.Select("AutoSeqTbl_dgv", 2, row);
                     for (int step = 1; step <= 3 + row; step++)
                     {
-                        w.Grid("ManuSelectTbl_dgv").CurrentCell = w.Grid("ManuSelectTbl_dgv")[0, step * 5 + row];
+                        AutoTests.Pick(w, step * 5 + row + 1);
                         w.Click("Auto_Insert_bt");
                     }
                     w.Type("Auto_Name_txt", "Seq" + row);
@@ -140,7 +140,7 @@ namespace STW_SequenceProg.Tests
                 Range(w, "Auto", 1, 3);
                 w.Click("Auto_STW_Wlink_chk");
                 w.Select("AutoSeqTbl_dgv", 2, 1);
-                w.Grid("ManuSelectTbl_dgv").CurrentCell = w.Grid("ManuSelectTbl_dgv")[0, 8];
+                AutoTests.Pick(w, 9);
                 w.Click("Auto_Insert_bt");
                 w.Type("Auto_Name_txt", "One");
                 w.Click("Auto_Write_bt");
