@@ -256,10 +256,10 @@ namespace STW_SequenceProg
 		// must be at least two characters long or Substring throws.
 		say=say.Substring(2).Trim();
 	  }
-	  // Skips leading '0' characters but backs up one place when the next char is not a digit, so
-	  // "0.500" keeps "0.500" rather than ".500"; an all-zero string runs the index past the end.
-	  for( n=0 ; say.Substring(n,1)=="0" ; n++) ;
-	  if( ! char.IsNumber(say,n) ){ n--;}
+	  // Skips leading '0' characters but backs up one place when the next char is not a digit or
+	  // there is none, so "0.500" keeps "0.500" rather than ".500" and "000" gives "0".
+	  for( n=0 ; n<say.Length && say.Substring(n,1)=="0" ; n++) ;
+	  if( n==say.Length || ! char.IsNumber(say,n) ){ n--;}
 	  if( n<0 ){ n=0;}
 	  say=say.Substring(n);
 	  // Scans from the right and cuts after the last digit, which strips a trailing unit such as

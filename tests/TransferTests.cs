@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -152,6 +153,17 @@ namespace STW_SequenceProg.Tests
                 w.Click("Auto_DisplayClear_bt");
                 w.Click("Test_AutoRead_chk");
                 Assert.Equal("One,009,", Row(w, "AutoSeqTbl_dgv", 1).Substring(0, 8));
+            }
+        }
+
+        [Fact]
+        public void ZeroRepliesAreReadAsZero()
+        {
+            using (Window w = new Window())
+            {
+                MethodInfo conv = typeof(MainForm).GetMethod("Conv_StwQueryData", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.Equal("0", conv.Invoke(w.Form, new object[] { 3, "000" }));
+                Assert.Equal("0", conv.Invoke(w.Form, new object[] { 1, "L=0" }));
             }
         }
     }
