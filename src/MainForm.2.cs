@@ -262,6 +262,8 @@ namespace STW_SequenceProg
 		private void Edit_CheckManuSeqMainTbl()
 		{
 			this.ManuSeq_Main2AllTable();
+			// The editor was just refilled from the cursor row, so the address follows it.
+			this.Set_ManuSelAddr();
 			this.ManuSeqTableDataCopy(this.s_ManuSelAddr, this.SelectDataGridViewRow(this.ManuSeqEditTbl_dgv));
 		}
 		private void Edit_Function_cmb_SelectedIndexChanged(object sender, EventArgs e)

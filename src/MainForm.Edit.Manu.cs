@@ -126,12 +126,9 @@ namespace STW_SequenceProg
         /// </summary>
         private void ManuSeqNowCursolDataUpdate()
         {
-            // The address is computed only if no step has been selected yet (it is negative).
-            // Otherwise the last stored selection is reused.
-            if (s_ManuSelAddr < 0)
-            {
-                Set_ManuSelAddr();
-            }
+            // The address is recomputed from the current cursor, which a key other than Up or Down
+            // may have moved, so the step read is the one shown in the selected row.
+            Set_ManuSelAddr();
             Manu_STW_RlinkDataGet();
             Manu_ReadStwData(s_ManuSelAddr, SelectDataGridViewRow(ManuSeqEditTbl_dgv));
         }
@@ -179,8 +176,8 @@ namespace STW_SequenceProg
         /// <param name="e"></param>
         private void Edit_Read_bt_Click(object sender, EventArgs e)
         {
-            // Unlike ManuSeqNowCursolDataUpdate, the address is always recomputed from the current
-            // cursor before reading.
+            // As in ManuSeqNowCursolDataUpdate, the address is recomputed from the current cursor
+            // before reading.
             Set_ManuSelAddr();
             Manu_STW_RlinkDataGet();
             Manu_ReadStwData(s_ManuSelAddr, SelectDataGridViewRow(ManuSeqEditTbl_dgv));

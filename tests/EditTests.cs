@@ -62,7 +62,9 @@ namespace STW_SequenceProg.Tests
                 Assert.Equal("20.00", w.Cell("ManuSeqEditTbl_dgv", 4, 2));
                 Assert.Equal("[A]", w.Cell("ManuSeqEditTbl_dgv", 5, 2));
 
+                w.Move("ManuSeqEditTbl_dgv", 5, Keys.Enter);
                 w.Click("Edit_AutoRead_chk");
+                Assert.Equal("", w.Cell("ManuSeqEditTbl_dgv", 2, 5));
                 w.Select("ManuSeqEditTbl_dgv", 1, 5);
                 Assert.Equal("-----", w["Edit_Function_cmb"].Text);
                 w.Select("ManuSeqEditTbl_dgv", 1, 1);

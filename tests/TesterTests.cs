@@ -37,6 +37,11 @@ namespace STW_SequenceProg.Tests
                 other.Connect(w);
                 Assert.Contains("STW", shown[0]);
                 Assert.False(w["ComPort_Close_bt"].Enabled || w["StwLinkSetting_grp"].Enabled);
+
+                EditTests.WriteStep(w, 1, "ACW", "Two", "1");
+                w.Move("ManuSeqEditTbl_dgv", 5, Keys.PageDown);
+                t.Connect(w);
+                Assert.Equal("", w.Cell("ManuSeqEditTbl_dgv", 2, 5));
             }
         }
 

@@ -68,6 +68,15 @@ namespace STW_SequenceProg.Tests
             Raise(grid, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
         }
 
+        // Moves a grid's cursor to a row with a key other than Up or Down, as Enter does
+        public void Move(string grid, int row, Keys key)
+        {
+            DataGridView g = Grid(grid);
+            Shown(g);
+            g.CurrentCell = g[1, row];
+            Raise(grid, "OnKeyUp", new KeyEventArgs(key));
+        }
+
         // Types into a text box and leaves it
         public void Type(string name, string text)
         {
