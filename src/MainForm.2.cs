@@ -486,6 +486,11 @@ namespace STW_SequenceProg
 			// The setting is read before SettingChk rewrites it, so the checks after it compare
 			// against the value as typed.
 			double.TryParse(this.Edit_Setting_txt.Text, out num);
+			// ACW and DCW settings are in kV and go to the checks in V, as in Edit_EnableTextBox.
+			if (this.Edit_Function_cmb.Text == this.s_StwFuncACW || this.Edit_Function_cmb.Text == this.s_StwFuncDCW)
+			{
+				num *= 1000.0;
+			}
 			string str = "";
 			// Each check hands back a normalised value through str, and that value replaces the
 			// field text. The order matters because ArcChk reads the High text already rewritten
