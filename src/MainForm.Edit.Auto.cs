@@ -402,13 +402,19 @@ namespace STW_SequenceProg
             AutoSeqTbl_dgv[1, ro].Value = Auto_Name_txt.Text.Trim();
 
             // Data is sent to the instrument only when the write link is on and the row lies in
-            // the linked address range L..H inclusive. Otherwise only the table keeps the change.
+            // the linked address range L..H inclusive. Otherwise only the table keeps the change:
+            // it is backed up here, so Buckup_AutoSeqOne reads nothing over it.
             if (Auto_STW_Wlink_chk.Checked && (s_AutoLinkAddr_L <= ro) && (ro <= s_AutoLinkAddr_H))
             {
                 SetStwAccessLabel(2);
                 Set_StwAutoMode();
                 Set_StwAutoData(ro);
                 SetStwAccessLabel(0);
+            }
+            else
+            {
+                s_AutoSelAddr = ro;
+                Buckup_AutoSeqDataOne(ro);
             }
             Buckup_AutoSeqOne(ro);
             Auto_StepEditButtonEnable(cul, ro);

@@ -153,6 +153,12 @@ namespace STW_SequenceProg.Tests
                 w.Click("Auto_DisplayClear_bt");
                 w.Click("Test_AutoRead_chk");
                 Assert.Equal("One,009,", Row(w, "AutoSeqTbl_dgv", 1).Substring(0, 8));
+
+                w.Click("Auto_STW_Wlink_chk");
+                AutoTests.Pick(w, 10);
+                w.Click("Auto_Insert_bt");
+                w.Click("Auto_Write_bt");
+                Assert.Equal("One,009,010,", Row(w, "AutoSeqTbl_dgv", 1).Substring(0, 12));
             }
         }
 
