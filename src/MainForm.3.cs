@@ -522,6 +522,8 @@ namespace STW_SequenceProg
 		  return false;
 		}
 	  }catch{
+		// A reply that fails after Open leaves no Close button, so the port is closed here.
+		serialPort1.Close();
 		MessageBox.Show(serialPort1.PortName+" の接続に失敗しました。" , ""
 		  ,MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1 );
 		return false;

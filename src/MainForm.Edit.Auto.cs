@@ -483,10 +483,8 @@ namespace STW_SequenceProg
             {
                 Stw_AutoDataRead();
             }
-            else
-            {
-                Buckup_AutoSeqDataOne(ro);
-            }
+            // Outside the linked range nothing is read, so the cleared row is backed up here.
+            Buckup_AutoSeqDataOne(ro);
             Auto_StepEditModeSetting();
             Auto_StepEditButtonEnable(-1, ro);
             Auto_TestPgSeqTbl_DataSet();

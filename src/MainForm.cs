@@ -219,18 +219,17 @@ namespace STW_SequenceProg
     /// </summary>
     /// <param name="str">読み込んだ文字</param>
     private void Read_StgFile( string str ) {
-      // A comma inside a folder or file name would split the value, so only the part before the
-      // first comma is kept.
+      // A folder or file name may hold commas, so it is taken whole from after the key's comma.
       string[] aCsv = str.Split( ( ',' ) ) ;
       if( aCsv.Length < 2 ) return ;
       switch( aCsv[ 0 ] ) {
         case "FolderName" :
                             if( 0 < aCsv[ 1 ].Length )
-                              FolderName_txt.Text = aCsv[ 1 ] ;
+                              FolderName_txt.Text = str.Substring( str.IndexOf( ',' ) + 1 ) ;
                             break;
         case "FileName" :
                             if( 0 < aCsv[ 1 ].Length )
-                              FileName_txt.Text = aCsv[ 1 ] ;
+                              FileName_txt.Text = str.Substring( str.IndexOf( ',' ) + 1 ) ;
                             break;
         case "ManuLinkNo" :
                             // A link line needs the key plus six values (start and end for three
