@@ -10,88 +10,85 @@ namespace STW_SequenceProg
 	{
 		private void Read_StwCsvFile(string str)
 		{
-			string str2 = str;
-			char[] array = new char[1];
-			array[0] = ',';
 			// Splits on commas only, so a field that itself holds a comma shifts every later field
 			// and makes the count checks below fail.
-			string[] array2 = str2.Split(array);
-			if (array2.Length < 2)
+			string[] aCsv = str.Split(',');
+			if (aCsv.Length < 2)
 			{
 				return;
 			}
-			string text = array2[0];
-			if (text == "STW")
+			string aTag = aCsv[0];
+			if (aTag == "STW")
 			{
-				this.StwModelName_cmb.Text = array2[1];
+				this.StwModelName_cmb.Text = aCsv[1];
 			}
-			else if (text == "SC")
+			else if (aTag == "SC")
 			{
-				if (array2.Length == 3)
+				if (aCsv.Length == 3)
 				{
 					// File numbers are 1-based, so "SC,1,..." sets s_Set_ScanUnit_cmb[0]. Numbers
 					// out of range are ignored.
-					int num = int.Parse(array2[1]) - 1;
-					if (0 <= num && num < this.s_Set_ScanUnit_cmb.Length)
+					int aUnit = int.Parse(aCsv[1]) - 1;
+					if (0 <= aUnit && aUnit < this.s_Set_ScanUnit_cmb.Length)
 					{
-						this.s_Set_ScanUnit_cmb[num].Text = array2[2];
+						this.s_Set_ScanUnit_cmb[aUnit].Text = aCsv[2];
 					}
 				}
 			}
-			else if (text == "MANU")
+			else if (aTag == "MANU")
 			{
 				// int.Parse throws on a non-numeric step number, and nothing in this method
 				// catches it.
-				int num2 = int.Parse(array2[1]) - 1;
-				if (num2 < 0)
+				int aNo = int.Parse(aCsv[1]) - 1;
+				if (aNo < 0)
 				{
 					return;
 				}
-				if (this.ManuSeqMainTbl_dgv.RowCount <= num2)
+				if (this.ManuSeqMainTbl_dgv.RowCount <= aNo)
 				{
 					return;
 				}
 				// A full MANU line is the tag plus one field per column, e.g. 20 columns give 21
 				// fields. Field i+1 goes to column i, and column 0 keeps the row number already in
 				// the grid.
-				if (array2.Length == this.ManuSeqMainTbl_dgv.Columns.Count + 1)
+				if (aCsv.Length == this.ManuSeqMainTbl_dgv.Columns.Count + 1)
 				{
 					for (int i = 1; i < this.ManuSeqMainTbl_dgv.Columns.Count; i++)
 					{
-						this.ManuSeqMainTbl_dgv[i, num2].Value = array2[i + 1];
+						this.ManuSeqMainTbl_dgv[i, aNo].Value = aCsv[i + 1];
 					}
 					return;
 				}
 				// Any other field count clears the row. A line saved with only "MANU,n" has 2
 				// fields, so a blank step loads back as a blank row.
-				this.Clear_SelectManuSeqMainTbl(num2);
+				this.Clear_SelectManuSeqMainTbl(aNo);
 			}
-			else if (text == "AUTO")
+			else if (aTag == "AUTO")
 			{
-				int num3 = int.Parse(array2[1]) - 1;
-				if (num3 < 0)
+				int aNo = int.Parse(aCsv[1]) - 1;
+				if (aNo < 0)
 				{
 					return;
 				}
-				if (this.AutoSeqTbl_dgv.RowCount <= num3)
+				if (this.AutoSeqTbl_dgv.RowCount <= aNo)
 				{
 					return;
 				}
-				if (array2.Length == this.AutoSeqTbl_dgv.Columns.Count + 1)
+				if (aCsv.Length == this.AutoSeqTbl_dgv.Columns.Count + 1)
 				{
-					this.AutoSeqTbl_dgv[0, num3].Value = array2[1];
+					this.AutoSeqTbl_dgv[0, aNo].Value = aCsv[1];
 					for (int j = 1; j < this.AutoSeqTbl_dgv.Columns.Count; j++)
 					{
-						this.AutoSeqTbl_dgv[j, num3].Value = array2[j + 1];
+						this.AutoSeqTbl_dgv[j, aNo].Value = aCsv[j + 1];
 					}
 					return;
 				}
 				// On a short AUTO line only column 0 is taken from the file and every other cell
 				// is set to null, the same as a blank AUTO line written by the save handler.
-				this.AutoSeqTbl_dgv[0, num3].Value = array2[1];
+				this.AutoSeqTbl_dgv[0, aNo].Value = aCsv[1];
 				for (int k = 1; k < this.AutoSeqTbl_dgv.Columns.Count; k++)
 				{
-					this.AutoSeqTbl_dgv[k, num3].Value = null;
+					this.AutoSeqTbl_dgv[k, aNo].Value = null;
 				}
 			}
 		}
@@ -113,14 +110,14 @@ namespace STW_SequenceProg
 			openFileDialog.CheckPathExists = true;
 			if (openFileDialog.ShowDialog() == DialogResult.OK)
 			{
-				return openFileDialog.FileName.ToString();
+				return openFileDialog.FileName;
 			}
 			return "";
 		}
 		private void Set_SaveFile_bt_Click(object sender, EventArgs e)
 		{
-			string text = this.CsvFileName_SaveDialog(this.FolderName_txt.Text, this.FileName_txt.Text);
-			if (text == "")
+			string aPath = this.CsvFileName_SaveDialog(this.FolderName_txt.Text, this.FileName_txt.Text);
+			if (aPath == "")
 			{
 				return;
 			}
@@ -129,7 +126,7 @@ namespace STW_SequenceProg
 			{
 				// Shift_JIS is used for writing, so files must be read with the same encoding to
 				// keep non-ASCII names.
-				streamWriter = new StreamWriter(text, false, Encoding.GetEncoding("shift_jis"));
+				streamWriter = new StreamWriter(aPath, false, Encoding.GetEncoding("shift_jis"));
 				streamWriter.WriteLine("DVER,1.01");
 				streamWriter.WriteLine("STW," + this.StwModelName_cmb.Text);
 				for (int i = 0; i < this.s_Set_ScanUnit_cmb.Length; i++)
@@ -171,9 +168,9 @@ namespace STW_SequenceProg
 				streamWriter.Close();
 				// Splits the chosen path at its last directory separator, e.g. "/seq/a.csv" gives
 				// folder "/seq" and name "a.csv".
-				int num = text.LastIndexOf(Path.DirectorySeparatorChar);
-				this.FolderName_txt.Text = text.Substring(0, num);
-				this.FileName_txt.Text = text.Substring(num + 1);
+				int idx = aPath.LastIndexOf(Path.DirectorySeparatorChar);
+				this.FolderName_txt.Text = aPath.Substring(0, idx);
+				this.FileName_txt.Text = aPath.Substring(idx + 1);
 			}
 			catch
 			{
@@ -214,38 +211,38 @@ namespace STW_SequenceProg
 			// The last character of the model name gives how many functions the model has, in the
 			// order ACW, DCW, IR, GB. For example a trailing "3" offers ACW, DCW and IR, and "-"
 			// offers only the none entry. Any other non-digit makes int.Parse throw.
-			string text = this.StwModelName_cmb.Text.Substring(this.StwModelName_cmb.Text.Length - 1, 1);
-			int num = (text == "-") ? 0 : int.Parse(text);
-			if (0 < num)
+			string aChr = this.StwModelName_cmb.Text.Substring(this.StwModelName_cmb.Text.Length - 1, 1);
+			int aType = (aChr == "-") ? 0 : int.Parse(aChr);
+			if (0 < aType)
 			{
 				this.Edit_Function_cmb.Items.Add(this.s_StwFuncACW);
 			}
-			if (1 < num)
+			if (1 < aType)
 			{
 				this.Edit_Function_cmb.Items.Add(this.s_StwFuncDCW);
 			}
-			if (2 < num)
+			if (2 < aType)
 			{
 				this.Edit_Function_cmb.Items.Add(this.s_StwFuncIR);
 			}
-			if (3 < num)
+			if (3 < aType)
 			{
 				this.Edit_Function_cmb.Items.Add(this.s_StwFuncGB);
 			}
 			this.Edit_Function_cmb.Items.Add(this.s_StwNoneName);
 			this.Edit_Function_cmb.Text = this.s_StwNoneName;
-			this.s_StwModelType = num;
+			this.s_StwModelType = aType;
 			this.s_StwModelUnit = 0;
 			if (this.StwModelName_cmb.Text != this.s_StwNoneName)
 			{
 				// The character at s_StwModelChkStr chooses the rating unit. Only "8" or "9" are
 				// recognised, and every other value, or no model selected, leaves unit 0.
-				text = this.StwModelName_cmb.Text.Substring(this.s_StwModelChkStr, 1);
-				if (text == "8")
+				aChr = this.StwModelName_cmb.Text.Substring(this.s_StwModelChkStr, 1);
+				if (aChr == "8")
 				{
 					this.s_StwModelUnit = 8;
 				}
-				else if (text == "9")
+				else if (aChr == "9")
 				{
 					this.s_StwModelUnit = 9;
 				}
@@ -299,8 +296,8 @@ namespace STW_SequenceProg
 		}
 		private void Edit_EnableTextBox()
 		{
-			double num = 0.0;
-			double.TryParse(this.Edit_Setting_txt.Text, out num);
+			double aSetting = 0.0;
+			double.TryParse(this.Edit_Setting_txt.Text, out aSetting);
 			bool flag = this.Edit_Function_cmb.Text != this.s_StwNoneName;
 			this.Edit_Name_txt.Enabled = flag;
 			this.Edit_Setting_txt.Enabled = flag;
@@ -346,7 +343,7 @@ namespace STW_SequenceProg
 				// For ACW and DCW the setting is entered in kV and scaled to V, e.g. 1.5 becomes
 				// 1500, before it is passed to the REF, High and Low checks. GB keeps amperes and
 				// IR keeps volts.
-				num *= 1000.0;
+				aSetting *= 1000.0;
 			}
 			if (this.Edit_Function_cmb.Text == this.s_StwFuncACW || this.Edit_Function_cmb.Text == this.s_StwFuncDCW)
 			{
@@ -368,22 +365,22 @@ namespace STW_SequenceProg
 			this.Edit_Low_lbl.Text = this.Edit_REF_lbl.Text;
 			string text = "";
 			this.Edit_Setting_txt.ForeColor = ((!StwRatingTable.SettingChk(0, this.s_StwModelUnit, this.Edit_Function_cmb.Text, this.Edit_Setting_txt.Text, ref text)) ? Color.Red : Color.Black);
-			this.Edit_REF_txt.ForeColor = ((!StwRatingTable.RefChk(0, this.s_StwModelUnit, this.Edit_Function_cmb.Text, this.Edit_REF_txt.Text, ref text, num)) ? Color.Red : Color.Black);
-			this.Edit_High_txt.ForeColor = ((!StwRatingTable.HighChk(0, this.s_StwModelUnit, this.Edit_Function_cmb.Text, this.Edit_High_txt.Text, ref text, num)) ? Color.Red : Color.Black);
-			this.Edit_Low_txt.ForeColor = ((!StwRatingTable.LowChk(0, this.s_StwModelUnit, this.Edit_Function_cmb.Text, this.Edit_Low_txt.Text, ref text, num)) ? Color.Red : Color.Black);
+			this.Edit_REF_txt.ForeColor = ((!StwRatingTable.RefChk(0, this.s_StwModelUnit, this.Edit_Function_cmb.Text, this.Edit_REF_txt.Text, ref text, aSetting)) ? Color.Red : Color.Black);
+			this.Edit_High_txt.ForeColor = ((!StwRatingTable.HighChk(0, this.s_StwModelUnit, this.Edit_Function_cmb.Text, this.Edit_High_txt.Text, ref text, aSetting)) ? Color.Red : Color.Black);
+			this.Edit_Low_txt.ForeColor = ((!StwRatingTable.LowChk(0, this.s_StwModelUnit, this.Edit_Function_cmb.Text, this.Edit_Low_txt.Text, ref text, aSetting)) ? Color.Red : Color.Black);
 			this.Edit_Time_txt.ForeColor = ((!StwRatingTable.TestTimeChk(0, this.Edit_Function_cmb.Text, this.Edit_Time_txt.Text, ref text)) ? Color.Red : Color.Black);
 			this.Edit_Ramp_txt.ForeColor = ((!StwRatingTable.RampChk(0, this.Edit_Function_cmb.Text, this.Edit_Ramp_txt.Text, ref text)) ? Color.Red : Color.Black);
 			this.Edit_ARC_txt.ForeColor = ((!StwRatingTable.ArcChk(0, this.s_StwModelUnit, this.Edit_Function_cmb.Text, this.Edit_ARC_txt.Text, ref text, this.Edit_High_txt.Text)) ? Color.Red : Color.Black);
-			double num2 = 0.0;
-			double.TryParse(this.Edit_High_txt.Text, out num2);
+			double aGbv = 0.0;
+			double.TryParse(this.Edit_High_txt.Text, out aGbv);
 			// Ground bond voltage is the High limit in mΩ times the setting current in A, divided
 			// by 1000. For example 100 mΩ at 30 A gives 3.000 V. The same product is computed for
 			// other functions, but the label is only shown for GB.
-			num2 *= num * 0.001;
-			this.Edit_GBV_lbl.Text = num2.ToString("F3");
+			aGbv *= aSetting * 0.001;
+			this.Edit_GBV_lbl.Text = aGbv.ToString("F3");
 			// Anything above 5.4 V is flagged. The extra 0.0001 keeps a result of exactly 5.4 from
 			// being marked because of floating-point rounding.
-			if (5.4001 < num2)
+			if (5.4001 < aGbv)
 			{
 				this.Edit_GBV_lbl.ForeColor = Color.Red;
 				this.Edit_GBV_lbl.BackColor = Color.FromArgb(255, 224, 192);
@@ -403,41 +400,33 @@ namespace STW_SequenceProg
 			this.Check_RefHighLow();
 			// Mode 1 of LowChk and mode 2 of HighChk return the allowed minimum and maximum in
 			// text instead of checking a value. double.Parse throws if that text is not a number.
-			StwRatingTable.LowChk(1, this.s_StwModelUnit, this.Edit_Function_cmb.Text, "1", ref text, num);
-			double num3 = double.Parse(text);
-			this.Edit_HighLow_lbl.Text = "Limit " + num3.ToString();
-			StwRatingTable.HighChk(2, this.s_StwModelUnit, this.Edit_Function_cmb.Text, "1", ref text, num);
-			num3 = double.Parse(text);
-			Label label = this.Edit_HighLow_lbl;
-			label.Text = string.Concat(new string[]
-			{
-				label.Text,
-				" - ",
-				num3.ToString(),
-				" ",
-				this.Edit_REF_lbl.Text
-			});
+			StwRatingTable.LowChk(1, this.s_StwModelUnit, this.Edit_Function_cmb.Text, "1", ref text, aSetting);
+			double aLimit = double.Parse(text);
+			this.Edit_HighLow_lbl.Text = "Limit " + aLimit.ToString();
+			StwRatingTable.HighChk(2, this.s_StwModelUnit, this.Edit_Function_cmb.Text, "1", ref text, aSetting);
+			aLimit = double.Parse(text);
+			this.Edit_HighLow_lbl.Text += " - " + aLimit.ToString() + " " + this.Edit_REF_lbl.Text;
 			this.Edit_AutoReadChk_buttonSet();
 		}
 		private void Check_RefHighLow()
 		{
-			double num = 0.0;
-			double num2 = 0.0;
-			double num3 = 0.0;
-			double num4 = 0.0;
-			if (!double.TryParse(this.Edit_REF_txt.Text, out num))
+			double aRef = 0.0;
+			double aHigh = 0.0;
+			double aLow = 0.0;
+			double aArc = 0.0;
+			if (!double.TryParse(this.Edit_REF_txt.Text, out aRef))
 			{
 				this.Edit_REF_txt.ForeColor = Color.Red;
 			}
-			if (!double.TryParse(this.Edit_High_txt.Text, out num2))
+			if (!double.TryParse(this.Edit_High_txt.Text, out aHigh))
 			{
 				this.Edit_High_txt.ForeColor = Color.Red;
 			}
-			if (!double.TryParse(this.Edit_Low_txt.Text, out num3))
+			if (!double.TryParse(this.Edit_Low_txt.Text, out aLow))
 			{
 				this.Edit_Low_txt.ForeColor = Color.Red;
 			}
-			if (!double.TryParse(this.Edit_ARC_txt.Text, out num4))
+			if (!double.TryParse(this.Edit_ARC_txt.Text, out aArc))
 			{
 				this.Edit_ARC_txt.ForeColor = Color.Red;
 			}
@@ -445,16 +434,16 @@ namespace STW_SequenceProg
 			{
 				// "NULL" means no upper limit, so a huge value is used here, and the High > Low
 				// and High > REF comparisons then pass.
-				num2 = 9000000000.0;
+				aHigh = 9000000000.0;
 			}
 			// High must be strictly greater than Low and than REF, so equal values are also marked
 			// red.
-			if (num2 <= num3)
+			if (aHigh <= aLow)
 			{
 				this.Edit_High_txt.ForeColor = Color.Red;
 				this.Edit_Low_txt.ForeColor = Color.Red;
 			}
-			if (num2 <= num)
+			if (aHigh <= aRef)
 			{
 				this.Edit_REF_txt.ForeColor = Color.Red;
 			}
@@ -472,8 +461,7 @@ namespace STW_SequenceProg
 			// '_' among them.
 			if (0 < length && length <= 10)
 			{
-				char[] charArray = txt.Text.ToCharArray(0, 1);
-				if ('A' <= charArray[0] && charArray[0] <= 'z')
+				if ('A' <= txt.Text[0] && txt.Text[0] <= 'z')
 				{
 					flag = true;
 				}
@@ -482,14 +470,14 @@ namespace STW_SequenceProg
 		}
 		private void Edit_TextDataCheck()
 		{
-			double num = 0.0;
+			double aSetting = 0.0;
 			// The setting is read before SettingChk rewrites it, so the checks after it compare
 			// against the value as typed.
-			double.TryParse(this.Edit_Setting_txt.Text, out num);
+			double.TryParse(this.Edit_Setting_txt.Text, out aSetting);
 			// ACW and DCW settings are in kV and go to the checks in V, as in Edit_EnableTextBox.
 			if (this.Edit_Function_cmb.Text == this.s_StwFuncACW || this.Edit_Function_cmb.Text == this.s_StwFuncDCW)
 			{
-				num *= 1000.0;
+				aSetting *= 1000.0;
 			}
 			string str = "";
 			// Each check hands back a normalised value through str, and that value replaces the
@@ -497,11 +485,11 @@ namespace STW_SequenceProg
 			// above it.
 			StwRatingTable.SettingChk(0, this.s_StwModelUnit, this.Edit_Function_cmb.Text, this.Edit_Setting_txt.Text, ref str);
 			this.Edit_Setting_txt.Text = str;
-			StwRatingTable.RefChk(0, this.s_StwModelUnit, this.Edit_Function_cmb.Text, this.Edit_REF_txt.Text, ref str, num);
+			StwRatingTable.RefChk(0, this.s_StwModelUnit, this.Edit_Function_cmb.Text, this.Edit_REF_txt.Text, ref str, aSetting);
 			this.Edit_REF_txt.Text = str;
-			StwRatingTable.HighChk(0, this.s_StwModelUnit, this.Edit_Function_cmb.Text, this.Edit_High_txt.Text, ref str, num);
+			StwRatingTable.HighChk(0, this.s_StwModelUnit, this.Edit_Function_cmb.Text, this.Edit_High_txt.Text, ref str, aSetting);
 			this.Edit_High_txt.Text = str;
-			StwRatingTable.LowChk(0, this.s_StwModelUnit, this.Edit_Function_cmb.Text, this.Edit_Low_txt.Text, ref str, num);
+			StwRatingTable.LowChk(0, this.s_StwModelUnit, this.Edit_Function_cmb.Text, this.Edit_Low_txt.Text, ref str, aSetting);
 			this.Edit_Low_txt.Text = str;
 			StwRatingTable.TestTimeChk(0, this.Edit_Function_cmb.Text, this.Edit_Time_txt.Text, ref str);
 			this.Edit_Time_txt.Text = str;
@@ -512,8 +500,7 @@ namespace STW_SequenceProg
 		}
 		private void Edit_Name_txt_KeyPress(object sender, KeyPressEventArgs e)
 		{
-			char keyChar = e.KeyChar;
-			char c = keyChar;
+			char c = e.KeyChar;
 			// Backspace returns before the length test, so a full field can still be shortened.
 			if (c == '\b')
 			{
@@ -521,11 +508,11 @@ namespace STW_SequenceProg
 			}
 			if (c != '_')
 			{
-				if ('0' > keyChar || keyChar > '9')
+				if ('0' > c || c > '9')
 				{
-					if ('A' > keyChar || keyChar > 'Z')
+					if ('A' > c || c > 'Z')
 					{
-						if ('a' > keyChar || keyChar > 'z')
+						if ('a' > c || c > 'z')
 						{
 							e.KeyChar = '\0';
 						}
@@ -541,15 +528,14 @@ namespace STW_SequenceProg
 		}
 		private void Edit_Digit_txt_KeyPress(object sender, KeyPressEventArgs e)
 		{
-			char keyChar = e.KeyChar;
-			char c = keyChar;
+			char c = e.KeyChar;
 			if (c == '\b')
 			{
 				return;
 			}
 			if (c != '.')
 			{
-				if ('0' > keyChar || keyChar > '9')
+				if ('0' > c || c > '9')
 				{
 					e.KeyChar = '\0';
 				}
@@ -674,11 +660,10 @@ namespace STW_SequenceProg
 			// linked range are read from the tester.
 			if (this.Manu_STW_Rlink_chk.Checked && this.ComPort_Close_bt.Enabled)
 			{
-				int num = this.s_ManuSelAddr;
-				if (this.s_ManuLinkAddr_L <= num && num <= this.s_ManuLinkAddr_H)
+				if (this.s_ManuLinkAddr_L <= this.s_ManuSelAddr && this.s_ManuSelAddr <= this.s_ManuLinkAddr_H)
 				{
 					this.SetStwAccessLabel(1);
-					this.Get_StwManuData(num);
+					this.Get_StwManuData(this.s_ManuSelAddr);
 					this.SetStwAccessLabel(0);
 				}
 			}
@@ -704,56 +689,55 @@ namespace STW_SequenceProg
 			{
 				return;
 			}
-			int num = this.s_ManuSelAddr;
 			// The row is cleared first, so columns that do not apply to the chosen function, such
 			// as FREQ for DCW, stay empty.
-			this.Clear_SelectManuSeqMainTbl(num);
+			this.Clear_SelectManuSeqMainTbl(this.s_ManuSelAddr);
 			if (this.Edit_Function_cmb.Text != this.s_StwNoneName)
 			{
-				this.ManuSeqMainTbl_dgv["MANU_MODE", num].Value = this.Edit_Function_cmb.Text;
-				this.ManuSeqMainTbl_dgv["MANU_NAME", num].Value = this.Edit_Name_txt.Text.Trim();
-				this.ManuSeqMainTbl_dgv["MANU_SETTING", num].Value = this.Edit_Setting_txt.Text;
-				this.ManuSeqMainTbl_dgv["MANU_SUNIT", num].Value = this.Edit_Setting_lbl.Text;
-				this.ManuSeqMainTbl_dgv["MANU_REF", num].Value = this.Edit_REF_txt.Text;
-				this.ManuSeqMainTbl_dgv["MANU_HIGH", num].Value = this.Edit_High_txt.Text;
-				this.ManuSeqMainTbl_dgv["MANU_LOW", num].Value = this.Edit_Low_txt.Text;
-				this.ManuSeqMainTbl_dgv["MANU_RUNIT", num].Value = this.Edit_REF_lbl.Text;
-				this.ManuSeqMainTbl_dgv["MANU_TIME", num].Value = this.Edit_Time_txt.Text;
-				this.ManuSeqMainTbl_dgv["MANU_RAMP", num].Value = this.Edit_Ramp_txt.Text;
-				this.ManuSeqMainTbl_dgv["MANU_U_PASS", num].Value = this.Edit_UtilPass_cmb.Text;
-				this.ManuSeqMainTbl_dgv["MANU_U_FAIL", num].Value = this.Edit_UtilFail_cmb.Text;
-				this.ManuSeqMainTbl_dgv["MANU_U_HOLD", num].Value = this.Edit_UtilHold_cmb.Text;
+				this.ManuSeqMainTbl_dgv["MANU_MODE", this.s_ManuSelAddr].Value = this.Edit_Function_cmb.Text;
+				this.ManuSeqMainTbl_dgv["MANU_NAME", this.s_ManuSelAddr].Value = this.Edit_Name_txt.Text.Trim();
+				this.ManuSeqMainTbl_dgv["MANU_SETTING", this.s_ManuSelAddr].Value = this.Edit_Setting_txt.Text;
+				this.ManuSeqMainTbl_dgv["MANU_SUNIT", this.s_ManuSelAddr].Value = this.Edit_Setting_lbl.Text;
+				this.ManuSeqMainTbl_dgv["MANU_REF", this.s_ManuSelAddr].Value = this.Edit_REF_txt.Text;
+				this.ManuSeqMainTbl_dgv["MANU_HIGH", this.s_ManuSelAddr].Value = this.Edit_High_txt.Text;
+				this.ManuSeqMainTbl_dgv["MANU_LOW", this.s_ManuSelAddr].Value = this.Edit_Low_txt.Text;
+				this.ManuSeqMainTbl_dgv["MANU_RUNIT", this.s_ManuSelAddr].Value = this.Edit_REF_lbl.Text;
+				this.ManuSeqMainTbl_dgv["MANU_TIME", this.s_ManuSelAddr].Value = this.Edit_Time_txt.Text;
+				this.ManuSeqMainTbl_dgv["MANU_RAMP", this.s_ManuSelAddr].Value = this.Edit_Ramp_txt.Text;
+				this.ManuSeqMainTbl_dgv["MANU_U_PASS", this.s_ManuSelAddr].Value = this.Edit_UtilPass_cmb.Text;
+				this.ManuSeqMainTbl_dgv["MANU_U_FAIL", this.s_ManuSelAddr].Value = this.Edit_UtilFail_cmb.Text;
+				this.ManuSeqMainTbl_dgv["MANU_U_HOLD", this.s_ManuSelAddr].Value = this.Edit_UtilHold_cmb.Text;
 				if (this.Edit_Function_cmb.Text == this.s_StwFuncACW || this.Edit_Function_cmb.Text == this.s_StwFuncGB)
 				{
-					this.ManuSeqMainTbl_dgv["MANU_FREQ", num].Value = this.Edit_Freq_cmb.Text;
+					this.ManuSeqMainTbl_dgv["MANU_FREQ", this.s_ManuSelAddr].Value = this.Edit_Freq_cmb.Text;
 				}
 				if (this.Edit_Function_cmb.Text == this.s_StwFuncACW || this.Edit_Function_cmb.Text == this.s_StwFuncDCW)
 				{
-					this.ManuSeqMainTbl_dgv["MANU_ARC", num].Value = this.Edit_ARC_txt.Text;
-					this.ManuSeqMainTbl_dgv["MANU_U_ARC", num].Value = this.Edit_UtilArc_cmb.Text;
-					this.ManuSeqMainTbl_dgv["MANU_U_GRD", num].Value = this.Edit_UtilGnd_cmb.Text;
+					this.ManuSeqMainTbl_dgv["MANU_ARC", this.s_ManuSelAddr].Value = this.Edit_ARC_txt.Text;
+					this.ManuSeqMainTbl_dgv["MANU_U_ARC", this.s_ManuSelAddr].Value = this.Edit_UtilArc_cmb.Text;
+					this.ManuSeqMainTbl_dgv["MANU_U_GRD", this.s_ManuSelAddr].Value = this.Edit_UtilGnd_cmb.Text;
 				}
 				// A scanner column is written only when that unit is enabled. Otherwise it stays
 				// empty after the clear above.
 				if (this.Edit_ScanAllx01_bt.Enabled)
 				{
-					this.ManuSeqMainTbl_dgv["MANU_S01", num].Value = this.Edit_ScannerStr(0);
+					this.ManuSeqMainTbl_dgv["MANU_S01", this.s_ManuSelAddr].Value = this.Edit_ScannerStr(0);
 				}
 				if (this.Edit_ScanAllx02_bt.Enabled)
 				{
-					this.ManuSeqMainTbl_dgv["MANU_S02", num].Value = this.Edit_ScannerStr(1);
+					this.ManuSeqMainTbl_dgv["MANU_S02", this.s_ManuSelAddr].Value = this.Edit_ScannerStr(1);
 				}
 				if (this.Edit_ScanAllx03_bt.Enabled)
 				{
-					this.ManuSeqMainTbl_dgv["MANU_S03", num].Value = this.Edit_ScannerStr(2);
+					this.ManuSeqMainTbl_dgv["MANU_S03", this.s_ManuSelAddr].Value = this.Edit_ScannerStr(2);
 				}
 				if (this.Edit_ScanAllx04_bt.Enabled)
 				{
-					this.ManuSeqMainTbl_dgv["MANU_S04", num].Value = this.Edit_ScannerStr(3);
+					this.ManuSeqMainTbl_dgv["MANU_S04", this.s_ManuSelAddr].Value = this.Edit_ScannerStr(3);
 				}
 				// After a write to the tester the edit rows have already been refreshed from the
 				// read-back, so the local copy below is skipped.
-				if (this.STWset_ManuSeqEditTbl(num))
+				if (this.STWset_ManuSeqEditTbl(this.s_ManuSelAddr))
 				{
 					return;
 				}
