@@ -87,7 +87,7 @@ namespace STW_SequenceProg
             this.Auto_STW_W_lbl = new Label();
             this.DebugFunc_grp = new GroupBox();
             this.DebugSet_01_bt = new Button();
-            this.button1 = new Button();
+            this.DebugSet_02_bt = new Button();
             this.ManuSeqEditTbl_dgv = new DataGridView();
             this.Edit_Function_cmb = new ComboBox();
             this.Edit_Name_txt = new TextBox();
@@ -438,8 +438,8 @@ namespace STW_SequenceProg
             this.DebugFunc_grp.Visible = false;
             this.DebugSet_01_bt.Bounds = new Rectangle(10, 22, 120, 25);
             this.DebugSet_01_bt.Text = "Debug connect";
-            this.button1.Bounds = new Rectangle(140, 22, 120, 25);
-            this.button1.Text = "Debug 9803";
+            this.DebugSet_02_bt.Bounds = new Rectangle(140, 22, 120, 25);
+            this.DebugSet_02_bt.Text = "Debug 9803";
             this.ManuSeqEditTbl_dgv.Bounds = new Rectangle(4, 4, 760, 690);
             labelFunction.Bounds = new Rectangle(772, 8, 70, 20);
             labelFunction.Text = "Function";
@@ -907,7 +907,7 @@ namespace STW_SequenceProg
             this.DebugLink_grp.Controls.Add(this.Auto_STW_W_lbl);
             tpSetting.Controls.Add(this.DebugFunc_grp);
             this.DebugFunc_grp.Controls.Add(this.DebugSet_01_bt);
-            this.DebugFunc_grp.Controls.Add(this.button1);
+            this.DebugFunc_grp.Controls.Add(this.DebugSet_02_bt);
             tpManu.Controls.Add(this.ManuSeqEditTbl_dgv);
             tpManu.Controls.Add(labelFunction);
             tpManu.Controls.Add(this.Edit_Function_cmb);
@@ -1067,7 +1067,7 @@ namespace STW_SequenceProg
             this.ErrorChecking_bt.Click += new System.EventHandler(this.ErrorChecking_bt_Click);
             this.ClearError_bt.Click += new System.EventHandler(this.ClearError_bt_Click);
             this.DebugSet_01_bt.Click += new System.EventHandler(this.DebugSet_01_bt_Click);
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.DebugSet_02_bt.Click += new System.EventHandler(this.DebugSet_02_bt_Click);
             this.ManuSeqEditTbl_dgv.KeyUp += new KeyEventHandler(this.ManuSeqEditTbl_dgv_KeyUp);
             this.ManuSeqEditTbl_dgv.MouseClick += new MouseEventHandler(this.ManuSeqEditTbl_dgv_MouseClick);
             this.Edit_Function_cmb.SelectedIndexChanged += new System.EventHandler(this.Edit_Function_cmb_SelectedIndexChanged);
@@ -1206,7 +1206,7 @@ namespace STW_SequenceProg
         private Label Auto_STW_W_lbl;
         private GroupBox DebugFunc_grp;
         private Button DebugSet_01_bt;
-        private Button button1;
+        private Button DebugSet_02_bt;
         private DataGridView ManuSeqEditTbl_dgv;
         private ComboBox Edit_Function_cmb;
         private TextBox Edit_Name_txt;

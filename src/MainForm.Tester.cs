@@ -835,7 +835,7 @@ namespace STW_SequenceProg
 	/// <summary>
 	/// 端子選択END
 	/// </summary>
-	private void button1_Click(object sender, EventArgs e)
+	private void DebugSet_02_bt_Click(object sender, EventArgs e)
 	{
 	  ComPort_lst.Items.Clear();
 	  ComPort_lst.Items.Add("COM10");

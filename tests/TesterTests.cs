@@ -87,7 +87,7 @@ namespace STW_SequenceProg.Tests
                 Assert.False(w["StwLinkSetting_grp"].Enabled || w["ComPort_Close_bt"].Enabled);
                 Assert.True(w["UnitSel_grp"].Enabled);
                 Assert.Equal("-----", w["StwModelName_cmb"].Text);
-                w.Click("button1");
+                w.Click("DebugSet_02_bt");
                 Assert.Equal("9803", w["StwModelName_cmb"].Text);
                 Assert.True(w["ComPort_Close_bt"].Enabled);
                 Assert.False(w["UnitSel_grp"].Enabled || w["ComPort_Open_bt"].Enabled);
