@@ -55,12 +55,12 @@ namespace STW_SequenceProg
         /// <param name="e"></param>
         private void ManuSeqEditTbl_dgv_KeyUp(object sender, KeyEventArgs e)
         {
-            // 38 and 40 are the Up and Down arrow key values. Only they move the row cursor, so
-            // only they commit the edit and reload.
-            switch (e.KeyValue)
+            // Only the Up and Down arrow keys move the row cursor, so only they commit the edit and
+            // reload.
+            switch (e.KeyCode)
             {
-                case 38: // Up
-                case 40: // Down
+                case Keys.Up:
+                case Keys.Down:
                     ManuSeqChangeCursolDataUpdate();
                     break;
                 default:
@@ -390,7 +390,7 @@ namespace STW_SequenceProg
                 int mn;
                 // The pattern table has 16 rows. A row with no step number is reset to white,
                 // since there is no step to check.
-                for (int r = 0; r < 16; r++)
+                for (int r = 0; r < s_StepMax; r++)
                 {
                     ck = Get_GridViewStr("TEST_STEP", r, TestPgSeqTbl_dgv);
                     if (ck == "")
@@ -430,7 +430,7 @@ namespace STW_SequenceProg
                 ManuSelectTbl_dgv[10 + unit, r].Style.ForeColor = cl;
             }
             // 自動テストのパターンテーブルの色を変更
-            for (int r = 0; r < 16; r++)
+            for (int r = 0; r < s_StepMax; r++)
             {
                 TestPgSeqTbl_dgv[22 + unit, r].Style.ForeColor = cl;
             }
@@ -562,7 +562,7 @@ namespace STW_SequenceProg
                 }
                 ManuSelectTbl_dgv["SEL_MODE", r].Style.BackColor = Color.White;
             }
-            for (int r = 0; r < 16; r++)
+            for (int r = 0; r < s_StepMax; r++)
             {
                 for (int c = 1; c < TestPgSeqTbl_dgv.Columns.Count; c++)
                 {

@@ -399,14 +399,14 @@ namespace STW_SequenceProg
 	  int n=int.Parse(AutoSeqTbl_dgv[0,addr].Value.ToString());
 	  Set_StwAutoStepNo(n);
 	  // ページ内容印削除
-	  for( n=16 ; 0<n ; n-- ){
+	  for( n=s_StepMax ; 0<n ; n-- ){
 		Set_SerialData("AUTO:PAGE:DEL "+n.ToString());
 	  }
 	  // Gives the device time to finish the deletes before the status clear and the page adds.
 	  System.Threading.Thread.Sleep(50);
 	  Set_SerialData("*cls");
 
-	  for( n=0 ; n<16 ; n++ )
+	  for( n=0 ; n<s_StepMax ; n++ )
 	  {
 		// Columns 2 to 17 hold the 16 pages; empty cells are skipped, so the pages are packed
 		// together on the device.
@@ -448,7 +448,7 @@ namespace STW_SequenceProg
 
 	  // DータテーブルにPage情報を格納
 	  string[] sayy = ssay.Split(',');
-	  for( n=0 ; n<16 ; n++ )
+	  for( n=0 ; n<s_StepMax ; n++ )
 	  {
 		if( n<sayy.Length ){
 		  int m	= sayy[n].IndexOf(':');

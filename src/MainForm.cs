@@ -107,7 +107,7 @@ namespace STW_SequenceProg
           this.ManuSelectTbl_dgv.Rows.Add() ;
           ManuSelectTbl_dgv[0,i].Value = (i+1).ToString("D3") ;
         }
-        for( int i = 0 ; i < 16 ; i++ ) {
+        for( int i = 0 ; i < s_StepMax ; i++ ) {
           this.TestPgSeqTbl_dgv.Rows.Add() ;
           TestPgSeqTbl_dgv[0,i].Value = (i+1).ToString() ;
         }
@@ -612,7 +612,7 @@ namespace STW_SequenceProg
       Stw_LinkUseAddr( 10, ref st, ref et ) ;
       this.Init_ReadWriteAccProgres( et - st + 1 ) ;
       this.Set_StwAutoMode() ;
-      for( int addr = 0 ; addr < 100 ; addr++ ) {
+      for( int addr = 0 ; addr < s_AutoSeqMax ; addr++ ) {
         // Automatic rows are matched by the step number shown in column 0, not by row position, so
         // the read follows the table's numbering.
         aNo = int.Parse( AutoSeqTbl_dgv[0,addr].Value.ToString() ) ;
@@ -635,7 +635,7 @@ namespace STW_SequenceProg
       Stw_LinkUseAddr( 10, ref st, ref et ) ;
       this.Init_ReadWriteAccProgres( et - st + 1 ) ;
       this.Set_StwAutoMode() ;
-      for( int aNo = 1 ; aNo <= 100 ; aNo++ ) {
+      for( int aNo = 1 ; aNo <= s_AutoSeqMax ; aNo++ ) {
         if( st <= aNo && aNo <= et ) {
           this.Set_StwAutoData( aNo-1 ) ;
           this.ReadWriteAcc_pgb.Value = ++progCount ;
